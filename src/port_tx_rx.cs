@@ -94,7 +94,8 @@ public class port_tx_rx
       mas_tx[0] = titolo_tx ;
       mas_tx[1] = 3;
       mas_tx[2] = 0;
-      mas_rx = tx_rx_data(mas_tx , 3);
+      // A port that fails or does not answer in time is no board either.
+      try { mas_rx = tx_rx_data(mas_tx , 3); } catch { return true; }
       // Any mismatch in the three echoed bytes marks the device as incompatible; the reply must be
       // header 'E', length 3, command 0.
       if (mas_rx[0] != titolo_rx) b_prob = true;
@@ -232,27 +233,21 @@ public class port_tx_rx
 
       nbyte_tx = mas_tx[1];
       
-      try
-      {
-        port_A.DiscardOutBuffer();
-        port_A.DiscardInBuffer();
-        port_A.Write(mas_tx, 0, nbyte_tx); // Перед передачей вывести из каждого порта все данные 
+      // A failed write, a port error or a timeout goes to the caller.
+      port_A.DiscardOutBuffer();
+      port_A.DiscardInBuffer();
+      port_A.Write(mas_tx, 0, nbyte_tx); // Перед передачей вывести из каждого порта все данные 
 
 
-        // This busy loop is bounded only by iteration count, not time, so the wait length depends
-        // on CPU speed; Read then blocks up to the 500 ms timeout.
-        for (i = 0; i < 8191; i++)
-         {
-          if (port_A.BytesToRead >= size_rx) break;
-         }
-      }catch {}
+      // This busy loop is bounded only by iteration count, not time, so the wait length depends
+      // on CPU speed; each Read then blocks up to the 500 ms timeout.
+      for (i = 0; i < 8191; i++)
+       {
+        if (port_A.BytesToRead >= size_rx) break;
+       }
       
-      try
-      {
-      	// Read may return fewer bytes than requested; unread positions stay zero, and a timeout
-      	// leaves the whole reply zeroed.
-      	port_A.Read(mas_rx, 0 , size_rx);
-      } catch { }
+      // Read returns only the bytes already received, so it is repeated until the whole reply has come.
+      for (int n = 0; n < size_rx; ) n += port_A.Read(mas_rx, n, size_rx - n);
    	  return mas_rx;
     }
     // конец передача и прием данных в порты ----------------------------------

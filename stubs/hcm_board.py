@@ -2,8 +2,8 @@
 # Stand-in for the HCM clock board, a device this machine lacks. It opens a pseudo-terminal,
 # links the name given (COM3, say) to it in the working directory, and answers the frames that
 # port_tx_rx sends until it is ended; then it removes its link. It keeps what it was last given
-# and does not tick.
-import os, signal, sys, tty
+# and does not tick. It sends each reply's header at once and its data a moment later.
+import os, signal, sys, time, tty
 
 TX, RX = 0x32, 0x45  # frame headers: '2' from the computer, 'E' from the board
 
@@ -40,7 +40,9 @@ def answer(frame):
     else:
         print("unknown command", hex(command), flush=True)
         return
-    os.write(master, bytes([RX, 3 + len(data), command]) + data)
+    os.write(master, bytes([RX, 3 + len(data), command]))
+    time.sleep(0.1)
+    os.write(master, data)
 
 
 try:

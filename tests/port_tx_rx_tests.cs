@@ -35,9 +35,16 @@ public class hcm_board : IDisposable
 		return false;
 	}
 
+	// sends the board a signal: STOP, CONT or TERM
+	public void signal(string name)
+	{
+		Process.Start("kill", "-" + name + " " + board.Id).WaitForExit();
+	}
+
 	public void Dispose()
 	{
-		Process.Start("kill", board.Id.ToString()).WaitForExit();
+		signal("TERM");
+		signal("CONT");
 		board.WaitForExit();
 	}
 }
@@ -73,6 +80,14 @@ public class port_tx_rx_tests : IClassFixture<hcm_board>
 		Assert.Equal(new byte[] { 13, 45, 24, 12, 26 }, new byte[] { read.hour, read.min, read.date, read.mon, read.year });
 		Assert.Equal(0, read.sec);
 		Assert.Equal(4, read.day);
+		// a reply that does not come in time leaves the clock as it was
+		port.find_COM();
+		board.signal("STOP");
+		Assert.ThrowsAny<TimeoutException>(() => port.command_0xA1(read));
+		board.signal("CONT");
+		Thread.Sleep(300);
+		port.ports_off();
+		Assert.Equal(13, read.hour);
 	}
 
 	[Fact]
