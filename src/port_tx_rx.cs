@@ -110,7 +110,6 @@ public class port_tx_rx
     public void command_0x01(time_alarm ta)
     {
       byte[] mas_tx = new byte[10];
-      byte[] mas_rx = new byte[10];
 
       // сообщение Tx
       mas_tx[0] = titolo_tx ;
@@ -125,7 +124,7 @@ public class port_tx_rx
       mas_tx[8] = ta.mon ;
       mas_tx[9] = ta.year ;
       
-      mas_rx = tx_rx_data(mas_tx , 10);
+      tx_rx_data(mas_tx , 10);
     }
     // конец команда 0x01 ==================================================
 
@@ -133,14 +132,13 @@ public class port_tx_rx
     public void command_0x02()
     {
       byte[] mas_tx = new byte[3];
-      byte[] mas_rx = new byte[3];
 
       // сообщение Tx
       mas_tx[0] = titolo_tx ;
       mas_tx[1] = 3;
       mas_tx[2] = 2;
       
-      mas_rx = tx_rx_data(mas_tx , 3);
+      tx_rx_data(mas_tx , 3);
       
     }
     // конец команда 0x02 ==================================================
@@ -149,7 +147,6 @@ public class port_tx_rx
     public void command_0x03(time_alarm ta)
     {
       byte[] mas_tx = new byte[84];
-      byte[] mas_rx = new byte[84];
 
       // сообщение Tx
       mas_tx[0] = titolo_tx ;
@@ -166,7 +163,7 @@ public class port_tx_rx
         mas_tx[u * 5 + 7  ] = ta.mon_al[u];
       }
       mas_tx[83] = ta.len_alarm;
-      mas_rx = tx_rx_data(mas_tx , 84);
+      tx_rx_data(mas_tx , 84);
     }
     // конец команда 0x03 ==================================================
 
