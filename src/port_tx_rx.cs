@@ -41,7 +41,7 @@ public class port_tx_rx
   // поиск ком порта =============================================================
     public string find_COM()
     {
-      bool exit;
+      bool b_prob;
       string s = "";
       
       COMs[0] = "COM1" ;
@@ -66,19 +66,19 @@ public class port_tx_rx
       // command wins, and an empty string is returned if none does.
       for (ushort u = 0 ; u < 16 ; u++)
       {
-      	exit = false;
+      	b_prob = false;
         port_name_A = COMs[u];
         try
         {
             // Closing first releases whatever port the previous iteration left open.
             ports_off();
             ports_on();
-            exit = command_0x00();
+            b_prob = command_0x00();
             // A port that answered wrongly is closed, but the port that answered correctly stays
             // open for later commands.
-            if (exit) ports_off();
-        } catch { exit = true; }
-        if (!exit) { s = COMs[u]; break ;}
+            if (b_prob) ports_off();
+        } catch { b_prob = true; }
+        if (!b_prob) { s = COMs[u]; break ;}
        }
       return s;
     }
