@@ -15,7 +15,7 @@ public class port_tx_rx
 	{
 		port_A.PortName = port_name_A ;
 		port_A.ReadTimeout = 500;
-		port_A.Parity = System.IO.Ports.Parity.Even; ;
+		port_A.Parity = System.IO.Ports.Parity.Even;
 		port_A.StopBits = System.IO.Ports.StopBits.One;
 		port_A.BaudRate =  37500;
     	try { port_A.Open();
